@@ -24,16 +24,22 @@ public static class DataTableExtenssions
         where Attr : DescriptionAttribute
     {
         var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        // 每个带 Attr 的可写属性与其 Description 同名的列，只找一次
+        var matches = typeof(T).GetProperties()
+            .Where(p => p.CanWrite)
+            .Select(p => (Property: p, Description: p.GetCustomAttribute<Attr>()?.Description))
+            .Where(m => m.Description != null)
+            .Select(m => (m.Property, Column: dt.Columns.Cast<DataColumn>()
+                .FirstOrDefault(c => string.Equals(c.ColumnName, m.Description, comparison))))
+            .Where(m => m.Column != null)
+            .ToList();
         var list = new List<T>();
         foreach (DataRow row in dt.Rows)
         {
             var obj = new T();
-            foreach (var property in typeof(T).GetProperties().Where(p => p.CanWrite))
+            foreach (var (property, column) in matches)
             {
-                var description = property.GetCustomAttribute<Attr>()?.Description;
-                var column = dt.Columns.Cast<DataColumn>()
-                    .FirstOrDefault(c => description != null && string.Equals(c.ColumnName, description, comparison));
-                if (column == null || row[column] is DBNull)
+                if (row[column] is DBNull)
                     continue;
                 var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
                 property.SetValue(obj, TypeConvert.To(row[column], type));
